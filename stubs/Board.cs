@@ -1,7 +1,6 @@
 // Stand-in for the board, not its SDK: the state of the battery tester that the SDK stand-ins read and write.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Threading;
 
 namespace Stubs
