@@ -37,10 +37,10 @@ public class Program
     /// min. It never returns.
     /// </summary>
     public static void testSub() {
-        AccuTest q = new AccuTest();
+        AccuTest tester = new AccuTest();
         AnalogIn voltsense = new AnalogIn(AnalogIn.Pin.Ain2);
         voltsense.SetLinearScale(0, 3300);
-        q.closeAllChannels();
+        tester.closeAllChannels();
         int min = 3300;
         int max = 0;
         while (true)
@@ -48,7 +48,7 @@ public class Program
             string concats="";
             for (int i = 0; i < 4; i++ )
             {
-                q.selectMonitoredChannel(i);
+                tester.selectMonitoredChannel(i);
                 Thread.Sleep(100);
                 // The first reading after switching channels is discarded, and only the second one
                 // is kept.
@@ -192,22 +192,22 @@ public class Program
 
 
 
-            long startTip = DateTime.Now.Ticks;
+            long startTicks = DateTime.Now.Ticks;
 
             Debug.Print("Phase 2: testing battery loads");
             tester.openAllChannels();
-                bool loadWarningDisplayed = false;
+                bool unloadedCheckDone = false;
                 int unLoadedNumber = 0;
                 int[] totals = new int[4];
 
                 // Each cycle takes 25 passes × 4 channels × 500 ms = 50 s under load. It then adds
                 // either a 10 s unloaded check or a 10 s sleep, so one cycle is about 60 s and the
                 // whole test about 480 minutes.
-                for (int seconds = 0; seconds < DURATION; seconds++)
+                for (int cycle = 0; cycle < DURATION; cycle++)
                 {
                     // Maps progress onto 8 LED steps, for example cycle 240 gives 8 × 240 / 480 =
                     // 4, which lights step 5.
-                    int j = ((8 * seconds) / DURATION);
+                    int j = ((8 * cycle) / DURATION);
                     disk1led.Set(1 + j, 50);             //set the procent leds
 
                     for (int i = 0; i < 4; i++) totals[i] = 0;
@@ -224,7 +224,7 @@ public class Program
                     }
 
                     // Ticks are 100 ns units, so dividing by 10,000,000 gives seconds.
-                    Debug.Print("tussentijd (norm 50 sec): " + ((DateTime.Now.Ticks - startTip) / 10000000));
+                    Debug.Print("tussentijd (norm 50 sec): " + ((DateTime.Now.Ticks - startTicks) / 10000000));
 
 
                     String valueBats = "";
@@ -232,20 +232,20 @@ public class Program
                     {
                         // This is the average of 25 samples. The largest possible total, 25 × 3300
                         // = 82,500, fits easily in an int.
-                        loadedResults[i][seconds] = (totals[i] / 25);
-                        if (valueBats == "") valueBats = "" + loadedResults[i][seconds]; else valueBats = valueBats + "," + loadedResults[i][seconds];
+                        loadedResults[i][cycle] = (totals[i] / 25);
+                        if (valueBats == "") valueBats = "" + loadedResults[i][cycle]; else valueBats = valueBats + "," + loadedResults[i][cycle];
                     }
                     Debug.Print("U (load=1): " + valueBats);
 
                     // Every 15th cycle, starting at cycle 0, the loads are switched off and the
                     // open-circuit voltage is measured.
-                    if ((seconds % UNLOAD_CHECK_INTERVAL) == 0)
+                    if ((cycle % UNLOAD_CHECK_INTERVAL) == 0)
                     {
                         tester.closeAllChannels();
                         String unLoadvalueBats = "";
                         // The flag marks that this cycle already spent its 10 s on the unloaded
                         // check, so the sleep below is skipped.
-                        loadWarningDisplayed = true;
+                        unloadedCheckDone = true;
 
                         for (int i = 0; i < 4; i++)
                         {
@@ -264,17 +264,17 @@ public class Program
 
                         // The loads must be switched back on before the next loaded cycle.
                         tester.openAllChannels();
-                        Debug.Print("tussentijd ext (norm 10 sec): " + ((DateTime.Now.Ticks - startTip) / 10000000));
+                        Debug.Print("tussentijd ext (norm 10 sec): " + ((DateTime.Now.Ticks - startTicks) / 10000000));
                     }
 
-                    if (loadWarningDisplayed == true)
+                    if (unloadedCheckDone == true)
                     {
-                        loadWarningDisplayed = false;
+                        unloadedCheckDone = false;
                     }
                     else
                     {
                         Thread.Sleep(10000);
-                        Debug.Print("tussentijd geen ext (norm 10 sec): " + ((DateTime.Now.Ticks - startTip) / 10000000));
+                        Debug.Print("tussentijd geen ext (norm 10 sec): " + ((DateTime.Now.Ticks - startTicks) / 10000000));
                     }
                 }
             
@@ -282,7 +282,7 @@ public class Program
             disk1led.Set(1, 100);             //set the procent leds
 
             long endTip = DateTime.Now.Ticks;
-            long totalTime = (DateTime.Now.Ticks - startTip) / (10000000);
+            long totalTime = (DateTime.Now.Ticks - startTicks) / (10000000);
 
             Debug.Print("duration of the operation is: " + totalTime + " seconds");
             Debug.Print("Phase 3: Testing completed. Writing data to the SD cards...");
