@@ -5,6 +5,7 @@ using Microsoft.SPOT;
 using Microsoft.SPOT.Hardware;
 
 using GHIElectronics.NETMF.Hardware;
+using GHIElectronics.NETMF.FEZ;
 
 public class Program
 {
@@ -19,8 +20,8 @@ public class Program
 
     const int WAIT_500ms = 500;
 
-    const Cpu.Pin BUTTON_PIN = (Cpu.Pin)20;
-    const Cpu.Pin SPEAKER_PIN = (Cpu.Pin)69;
+    const Cpu.Pin BUTTON_PIN = (Cpu.Pin)FEZ_Pin.Digital.Di0;
+    const Cpu.Pin SPEAKER_PIN = (Cpu.Pin)FEZ_Pin.Digital.LED;
 
     /// <summary>
     /// Pads a number to at least two digits for file names, so 7 gives "07" and 12 stays "12".
@@ -223,8 +224,8 @@ public class Program
                         }
                     }
 
-                    // Ticks are 100 ns units, so dividing by 10,000,000 gives seconds.
-                    Debug.Print("tussentijd (norm 50 sec): " + ((DateTime.Now.Ticks - startTicks) / 10000000));
+                    // Ticks are 100 ns units, so dividing by TicksPerSecond gives seconds.
+                    Debug.Print("tussentijd (norm 50 sec): " + ((DateTime.Now.Ticks - startTicks) / TimeSpan.TicksPerSecond));
 
 
                     String valueBats = "";
@@ -264,7 +265,7 @@ public class Program
 
                         // The loads must be switched back on before the next loaded cycle.
                         tester.openAllChannels();
-                        Debug.Print("tussentijd ext (norm 10 sec): " + ((DateTime.Now.Ticks - startTicks) / 10000000));
+                        Debug.Print("tussentijd ext (norm 10 sec): " + ((DateTime.Now.Ticks - startTicks) / TimeSpan.TicksPerSecond));
                     }
 
                     if (unloadedCheckDone == true)
@@ -274,7 +275,7 @@ public class Program
                     else
                     {
                         Thread.Sleep(10000);
-                        Debug.Print("tussentijd geen ext (norm 10 sec): " + ((DateTime.Now.Ticks - startTicks) / 10000000));
+                        Debug.Print("tussentijd geen ext (norm 10 sec): " + ((DateTime.Now.Ticks - startTicks) / TimeSpan.TicksPerSecond));
                     }
                 }
             
@@ -282,7 +283,7 @@ public class Program
             disk1led.Set(1, 100);             //set the procent leds
 
             long endTip = DateTime.Now.Ticks;
-            long totalTime = (DateTime.Now.Ticks - startTicks) / (10000000);
+            long totalTime = (DateTime.Now.Ticks - startTicks) / TimeSpan.TicksPerSecond;
 
             Debug.Print("duration of the operation is: " + totalTime + " seconds");
             Debug.Print("Phase 3: Testing completed. Writing data to the SD cards...");
