@@ -77,9 +77,9 @@ public class Program
         {
             storage = new SD();
         }
-        catch (System.Exception ex)
+        catch (System.Exception)
         {
-            Microsoft.SPOT.Debug.Print("serious error! Program has to be reset....");
+            Debug.Print("serious error! Program has to be reset....");
             abled.Set(1000, 50);
             while (true) ;
         }
@@ -120,8 +120,6 @@ public class Program
             Debug.Print("Press the button to initiate a test...");
             disk1led.Set(4, 50);         //light the led on cursor 1
 
-            int blink = -1;
- 
             bool runSDcard = true;
             // Each attempt waits for the button to be released and then pressed. After a failed
             // mount it also waits for another press.
@@ -130,9 +128,6 @@ public class Program
 
                 while (butt.Read() == true);
                 while (butt.Read() == false);
-
-                blink++;
-                if (blink == 4) blink = 0;
 
                     
 
@@ -158,10 +153,10 @@ public class Program
              disk1led.Set(1, 50);
             // Produces names such as "2011.03.07 14.05 #1", with one suffix per channel.
             string filenamePrefix = DateTime.Now.Year + "." + TD(DateTime.Now.Month) + "." + TD(DateTime.Now.Day) + " " + TD(DateTime.Now.Hour) + "." + TD(DateTime.Now.Minute) + " #";
-            identifiers[0] = ("" + filenamePrefix + "1");
-            identifiers[1] = ("" + filenamePrefix + "2");
-            identifiers[2] = ("" + filenamePrefix + "3");
-            identifiers[3] = ("" + filenamePrefix + "4");
+            identifiers[0] = filenamePrefix + "1";
+            identifiers[1] = filenamePrefix + "2";
+            identifiers[2] = filenamePrefix + "3";
+            identifiers[3] = filenamePrefix + "4";
             Debug.Print(identifiers[0]);
             Debug.Print(identifiers[1]);
             Debug.Print(identifiers[2]);
@@ -180,12 +175,12 @@ public class Program
                 int value = batVoltSense.Read();
                 if (value > 400)
                 {
-                    Debug.Print(((i + 1) + ": ACTIVE"));
+                    Debug.Print((i + 1) + ": ACTIVE");
                     connected[i] = true;
                 }
                 else
                 {
-                    Debug.Print(((i + 1) + ": INACTIVE"));
+                    Debug.Print((i + 1) + ": INACTIVE");
                     connected[i] = false;
                 }
 
@@ -282,7 +277,6 @@ public class Program
 
             disk1led.Set(1, 100);             //set the procent leds
 
-            long endTip = DateTime.Now.Ticks;
             long totalTime = (DateTime.Now.Ticks - startTicks) / TimeSpan.TicksPerSecond;
 
             Debug.Print("duration of the operation is: " + totalTime + " seconds");
@@ -439,12 +433,7 @@ class AccuTest
             I2CDevice.I2CTransaction[] xAction = new I2CDevice.I2CTransaction[1];
             xAction[0] = I2CDevice.CreateWriteTransaction(value);
 
-            if (device.Execute(xAction, 1000) == 0)
-            {
-            }
-            else
-            {
-            }
+            device.Execute(xAction, 1000);
             device.Dispose();
         }
 
