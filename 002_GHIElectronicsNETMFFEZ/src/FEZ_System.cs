@@ -6,8 +6,7 @@ namespace GHIElectronics.NETMF.FEZ {
         /// Model 1 maps to Mini and 5 to Cobra; any other model number gives Unknown.
         /// </summary>
         public static FEZ_Type GetSystemType() {
-            var type = SystemInfo.SystemID.Model;
-            switch (type) {
+            switch (SystemInfo.SystemID.Model) {
                 case 1:
                     return FEZ_Type.Mini;
                 case 2:
